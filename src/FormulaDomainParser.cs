@@ -97,7 +97,9 @@ namespace Brimerel.MassCalculator
                 return false;
             }
             FormulaDomain tmp;
-            if (TryGetValue(abbr, out tmp))
+            // The whole short name with its ':' comes first, so "p:" and "c:" are found although
+            // "p" and "c" alone are ambiguous.
+            if (TryGetValue(abbr + ":", out tmp) || TryGetValue(abbr, out tmp))
             {
                 domain = tmp;
                 return true;

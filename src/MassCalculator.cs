@@ -373,7 +373,7 @@ namespace Brimerel.MassCalculator
                 else
                 {
                     // we know the formula to be faulty
-                    code |= ResultCode.DomainNeeded;
+                    code |= ResultCode.DomainNeeded | ResultCode.InvalidFormula;
                 }
             }
             else if (domain.Value == FormulaDomain.Chemical)

@@ -36,7 +36,7 @@ namespace Brimerel.MassCalculator.CommonCore {
         }
 
         /// <summary>Gets the composition.</summary>
-        internal System.Collections.ObjectModel.ReadOnlyCollection<MassCalculator.CommonCore.CommonCoreIsotopeWithCount> Composition {
+        internal System.Collections.ObjectModel.ReadOnlyCollection<CommonCoreIsotopeWithCount> Composition {
             get;
             private set;
         }
