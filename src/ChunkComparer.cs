@@ -46,8 +46,7 @@ namespace Brimerel.MassCalculator
         private class DishonorChunkComparer : ChunkComparer
         {
             /// <summary>
-            /// Merges repeated isotopes, so "C2 C" and "C3" compare equal. A null count makes the
-            /// running sum null, which then falls back to 1.
+            /// Merges repeated isotopes, so "C2 C" and "C3" compare equal. A null count counts as 1.
             /// </summary>
             private Dictionary<Isotope, int> GetIsotopes(IList<IIsotopeWithCount> sorted)
             {
@@ -60,7 +59,7 @@ namespace Brimerel.MassCalculator
                     {
                         value = 0;
                     }
-                    result[key] = (iwc.Count + value) ?? 1;
+                    result[key] = (iwc.Count ?? 1) + value;
                 }
                 return result;
             }
@@ -116,7 +115,7 @@ namespace Brimerel.MassCalculator
                 foreach (KeyValuePair<Isotope, int> kvp in GetIsotopes(obj.Items))
                 {
                     int tmp = kvp.Key.GetHashCode() + kvp.Value;
-                    result ^= result | tmp;
+                    result ^= tmp;
                 }
                 return result;
             }

@@ -66,7 +66,7 @@ namespace Brimerel.MassCalculator
         {
             if (AllowAutoHide)
             {
-                if (!Bounds.Contains(e.Location))
+                if (!Bounds.Contains(PointToScreen(e.Location)))
                 {
                     Hide();
                 }

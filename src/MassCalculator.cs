@@ -825,10 +825,10 @@ namespace Brimerel.MassCalculator
             }
 
             // An empty species becomes a bare H adduct, or an H loss for negative charge. This
-            // happens only when the positive list has no empty entry.
+            // happens only when the list of the polarity has no empty entry.
             if (list.Count == 0)
             {
-                if (!InstanceData.XcaliburPositiveSpecies.Exists(n => n.Empty))
+                if (!(positiveCharge ? InstanceData.XcaliburPositiveSpecies : InstanceData.XcaliburNegativeSpecies).Exists(n => n.Empty))
                 {
                     Chunk newItem;
                     if (!positiveCharge)
@@ -874,7 +874,7 @@ namespace Brimerel.MassCalculator
             }
 
             // chunks changed?
-            if (!Equals(tmpChunks, Result.AdductLosses))
+            if (!tmpChunks.SequenceEqual<IChunk>(Result.AdductLosses))
             {
                 Result.AdductLosses.Clear();
                 foreach (var c in tmpChunks)
@@ -1170,6 +1170,7 @@ namespace Brimerel.MassCalculator
             var result = new MassCalculator();
             result.m_maxCharge = m_maxCharge;
             result.m_culture = m_culture;
+            result.SetAdductsAndDefaults(m_adductsPositive, m_lossesPositive, m_adductsNegative, m_lossesNegative, m_defaultPositive, m_defaultNegative);
             if (m_instanceData != null)
             {
                 result.m_instanceData = new InstanceData(m_instanceData);

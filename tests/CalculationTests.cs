@@ -32,6 +32,9 @@ public class CalculationTests
         AssertMass(203.05261, 203.05261, result);
         Assert.Equal("C6 H12 O6 Na", result.Composition);
         Assert.Equal(FormulaDomain.Chemical, result.FormulaDomain);
+
+        // an element whose most abundant isotope is not its first
+        Assert.Equal(223.02485, Calculate("Rn + H").Result.Mass.Value, 5);
     }
 
     [Fact]
@@ -233,6 +236,17 @@ public class CalculationTests
             Assert.Equal(2, changes);
         }
         Assert.Equal(3, changes);
+
+        // a handler that throws on resume reaches the host and stops none of the other events
+        var massChanges = 0;
+        EventHandler fail = (sender, e) => throw new InvalidOperationException();
+        result.MassChanged += (sender, e) => massChanges++;
+        result.ContentChanged += fail;
+        var delayed = result.GetDelayedUpdate();
+        calculator.Setup("C6H12O6 + H", 1, Polarity.Positive, null, Invariant, 25);
+        Assert.Throws<InvalidOperationException>(() => delayed.Dispose());
+        Assert.Equal(1, massChanges);
+        result.ContentChanged -= fail;
 
         Assert.Throws<ArgumentException>(() => result.ApplyRollback(clone.GetRollbackInformation()));
         Assert.Throws<ArgumentException>(() => result.ApplyRollback(new object()));

@@ -160,7 +160,7 @@ namespace Brimerel.MassCalculator.CommonCore
             m_content.Add("Fm", new Element(257, 257, new decimal[] {
                 257.095099M }, "Fm"));
             m_content.Add("Fr", new Element(223, 221, new decimal[] {
-                211.996130M, 0.00M, 223.019733M }, "Fr"));
+                221.014255M, 0.00M, 223.019733M }, "Fr"));
             m_content.Add("Ga", new Element(69, 69, new decimal[] {
                 68.925574M, 0.00M, 70.924703M }, "Ga"));
             m_content.Add("Gd", new Element(158, 152, new decimal[] {
@@ -264,7 +264,7 @@ namespace Brimerel.MassCalculator.CommonCore
             // The seven zeros after 210.990585 hold places so that 219.009479 lands ninth.
             m_content.Add("Rn", new Element(222, 211, new decimal[] {
                 210.990585M, 0.00M, 0.00M, 0.00M, 0.00M, 0.00M, 0.00M, 0.00M,
-                219.009479M, 220.011368M, 0.00M, 220.017570M }, "Rn"));
+                219.009479M, 220.011368M, 0.00M, 222.017570M }, "Rn"));
             m_content.Add("Ru", new Element(102, 96, new decimal[] {
                 95.907590M, 0.00M, 97.90529M, 98.905934M, 99.904214M,
                 100.905577M, 101.904344M, 0.00M, 103.90543M }, "Ru"));

@@ -3,7 +3,8 @@ namespace Brimerel.MassCalculator.Me {
 
     /// <summary>
     /// Calls delay once on construction and resume once on dispose, so a using block brackets a
-    /// span of work; the finalizer calls resume if the caller never disposes.
+    /// span of work; the finalizer calls resume if the caller never disposes. An exception from
+    /// resume reaches the caller of Dispose; the finalizer, which has no caller, drops it.
     /// </summary>
     internal class DelayedChange : IDisposable {
         private SimpleDelegate m_resume;
@@ -18,20 +19,20 @@ namespace Brimerel.MassCalculator.Me {
         }
 
         ~DelayedChange() {
-            this.Dispose();
+            try {
+                this.Dispose();
+            }
+            catch {
+            }
         }
 
         public void Dispose() {
             if (m_resume != null) {
-                try {
-                    SimpleDelegate del = m_resume;
-                    // Cleared before calling so a second Dispose, or the finalizer after Dispose,
-                    // never resumes twice.
-                    m_resume = null;
-                    del(m_arg);
-                }
-                catch {
-                }
+                SimpleDelegate del = m_resume;
+                // Cleared before calling so a second Dispose, or the finalizer after Dispose,
+                // never resumes twice.
+                m_resume = null;
+                del(m_arg);
             }
         }
     }

@@ -1,6 +1,7 @@
 namespace Brimerel.MassCalculator.Me {
     using System;
     using System.Collections.Generic;
+    using System.Runtime.ExceptionServices;
 
     /// <summary>
     /// Holds named events; while any delayed update is open, firing only marks the event, and each
@@ -55,10 +56,21 @@ namespace Brimerel.MassCalculator.Me {
             }
             m_delayCount -= 1;
             if ((m_delayCount == 0)) {
-                foreach (var ev in m_cluster.Events) {
+                Exception error = null;
+                // A copy, because a handler may add a name to the cluster. A handler that throws
+                // stops none of the other events; the first exception is passed on afterwards.
+                foreach (var ev in new List<DelayedEvent>(m_cluster.Events)) {
                     if (ev.Delayed) {
-                        ev.Fire(m_owner);
+                        try {
+                            ev.Fire(m_owner);
+                        }
+                        catch (Exception e) {
+                            error = error ?? e;
+                        }
                     }
+                }
+                if (error != null) {
+                    ExceptionDispatchInfo.Capture(error).Throw();
                 }
             }
             return null;
