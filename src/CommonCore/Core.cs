@@ -91,30 +91,30 @@ namespace Brimerel.MassCalculator.CommonCore {
                 return true;
             }
             Element element;
-            CommonCoreIsotope element1 = null;
-            CommonCoreIsotope element2 = null;
+            CommonCoreIsotope oneLetterIsotope = null;
+            CommonCoreIsotope twoLetterIsotope = null;
             // Tries a one-letter symbol at the position; an explicit nominal mass selects that
-            // isotope, and an unknown mass leaves element1 null so this reading is dropped.
+            // isotope, and an unknown mass leaves oneLetterIsotope null so this reading is dropped.
             if (this.m_elements.TryGetValue(this.m_isotopeComposition.Substring(position, 1), out element)) {
                 if (nominalFirstMassOfFirst == 0) {
-                    element1 = element.MostAbundantIsotope;
+                    oneLetterIsotope = element.MostAbundantIsotope;
                 } else {
-                    element.TryGetValue(nominalFirstMassOfFirst, out element1);
+                    element.TryGetValue(nominalFirstMassOfFirst, out oneLetterIsotope);
                 }
             }
             // Tries a two-letter symbol only when at least two letters remain, so Substring never
             // reads past the letter run.
             if (length >= 2 && this.m_elements.TryGetValue(this.m_isotopeComposition.Substring(position, 2), out element)) {
                 if (nominalFirstMassOfFirst == 0) {
-                    element2 = element.MostAbundantIsotope;
+                    twoLetterIsotope = element.MostAbundantIsotope;
                 } else {
-                    element.TryGetValue(nominalFirstMassOfFirst, out element2);
+                    element.TryGetValue(nominalFirstMassOfFirst, out twoLetterIsotope);
                 }
             }
             // When the second character is lowercase the two-letter symbol is tried first, so "Co"
             // reads as one element; when it is uppercase, as in "CO", the one-letter reading goes
             // first. If one reading fails later, the other is still tried by backtracking.
-            foreach (CommonCoreIsotope item in (element2 == null || !char.IsUpper(this.m_isotopeComposition, position + 1)) ? new CommonCoreIsotope[] { element2, element1 } : new CommonCoreIsotope[] { element1, element2 }) {
+            foreach (CommonCoreIsotope item in (twoLetterIsotope == null || !char.IsUpper(this.m_isotopeComposition, position + 1)) ? new CommonCoreIsotope[] { twoLetterIsotope, oneLetterIsotope } : new CommonCoreIsotope[] { oneLetterIsotope, twoLetterIsotope }) {
                 if (item != null) {
                     // The explicit-mass flag is true only for the first isotope of a run, because
                     // the bracketed mass applies to the symbol right after it.
@@ -122,10 +122,10 @@ namespace Brimerel.MassCalculator.CommonCore {
                     // The step uses the length of the element's most abundant isotope name, which
                     // is the plain symbol, rather than item.Name, which can carry a "[mass]"
                     // prefix when the isotope was chosen by nominal mass.
-                    int length2 = item.Element.MostAbundantIsotope.Name.Length;
+                    int symbolLength = item.Element.MostAbundantIsotope.Name.Length;
                     // Later symbols in the run are parsed with no nominal mass, so "[13]CH"
                     // applies the mass to C only.
-                    if (this.Run(position + length2, length - length2, found, 0)) // move on to the next element
+                    if (this.Run(position + symbolLength, length - symbolLength, found, 0)) // move on to the next element
                     {
                         return true;
                     }

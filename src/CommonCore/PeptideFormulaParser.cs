@@ -12,7 +12,7 @@ namespace Brimerel.MassCalculator.CommonCore {
         /// <summary>
         /// amino acid composition to parse
         /// </summary>
-        private string m_isotopeComposition;
+        private string m_aminoAcidComposition;
         /// <summary>
         /// the parsing position
         /// </summary>
@@ -49,16 +49,16 @@ namespace Brimerel.MassCalculator.CommonCore {
         /// <summary>
         /// resets the local variables
         /// </summary>
-        /// <param name="isotopeComposition">string to parse</param>
+        /// <param name="aminoAcidComposition">string to parse</param>
         /// <param name="position">position within the string to start from</param>
         /// <param name="culture">culture override</param>
-        private void Reset(string isotopeComposition, int position, CultureInfo culture) {
+        private void Reset(string aminoAcidComposition, int position, CultureInfo culture) {
             // The counts are cleared so a reused parser does not add earlier sequences into this
             // one.
             this.m_data.Clear();
-            this.m_isotopeComposition = isotopeComposition;
+            this.m_aminoAcidComposition = aminoAcidComposition;
             this.m_startPosition = position;
-            this.m_totalLength = isotopeComposition.Length;
+            this.m_totalLength = aminoAcidComposition.Length;
             this.m_resultingComposition = null;
             // Zero marks the mass as not computed for the lazy ResultingMass getter.
             this.m_resultingMass = 0.0M;
@@ -71,9 +71,9 @@ namespace Brimerel.MassCalculator.CommonCore {
         private void Run(ref int position) {
             int toSkip = 0; // will skip spaces for us, if any
             int tempSkip = 0;
-            if (char.IsWhiteSpace(this.m_isotopeComposition, position)) {
+            if (char.IsWhiteSpace(this.m_aminoAcidComposition, position)) {
                 ++tempSkip;
-                for (; position + tempSkip < this.m_totalLength && char.IsWhiteSpace(this.m_isotopeComposition, position + tempSkip); ++tempSkip) ;
+                for (; position + tempSkip < this.m_totalLength && char.IsWhiteSpace(this.m_aminoAcidComposition, position + tempSkip); ++tempSkip) ;
             }
             toSkip += tempSkip;
             // everything else is just an amino acid, determine its count, then proceed
@@ -84,7 +84,7 @@ namespace Brimerel.MassCalculator.CommonCore {
             AminoAcid aminoAcid;
             // Each amino acid is one character, so no backtracking is needed, unlike element
             // symbols.
-            if (!this.m_aminoAcids.TryGetValue(this.m_isotopeComposition[position + toSkip], out aminoAcid)) {
+            if (!this.m_aminoAcids.TryGetValue(this.m_aminoAcidComposition[position + toSkip], out aminoAcid)) {
                 return; // unknown amino acid
             }
             ++toSkip;
@@ -93,8 +93,8 @@ namespace Brimerel.MassCalculator.CommonCore {
             // first, find where the number is
             int numberLength = 0;
             for (; position + toSkip + numberLength < this.m_totalLength; ++numberLength) {
-                if (this.m_isotopeComposition[position + toSkip + numberLength] < '0' ||
-                    this.m_isotopeComposition[position + toSkip + numberLength] > '9') {
+                if (this.m_aminoAcidComposition[position + toSkip + numberLength] < '0' ||
+                    this.m_aminoAcidComposition[position + toSkip + numberLength] > '9') {
                     break;
                 }
             }
@@ -102,7 +102,7 @@ namespace Brimerel.MassCalculator.CommonCore {
             if (numberLength > 0) {
                 // A zero or unparseable count stops parsing before this residue, and position
                 // stays unchanged.
-                if (!int.TryParse(this.m_isotopeComposition.Substring(position + toSkip, numberLength), System.Globalization.NumberStyles.Integer, this.m_culture, out number) || number == 0) {
+                if (!int.TryParse(this.m_aminoAcidComposition.Substring(position + toSkip, numberLength), System.Globalization.NumberStyles.Integer, this.m_culture, out number) || number == 0) {
                     return;
                 }
             }
