@@ -48,10 +48,10 @@ namespace Brimerel.MassCalculator
             /// <summary>
             /// Merges repeated isotopes, so "C2 C" and "C3" compare equal. A null count counts as 1.
             /// </summary>
-            private Dictionary<Isotope, int> GetIsotopes(IList<IIsotopeWithCount> sorted)
+            private Dictionary<Isotope, int> GetIsotopes(IList<IIsotopeWithCount> items)
             {
                 Dictionary<Isotope, int> result = new Dictionary<Isotope, int>();
-                foreach (IIsotopeWithCount iwc in sorted)
+                foreach (IIsotopeWithCount iwc in items)
                 {
                     Isotope key = new Isotope(iwc.Atom, iwc.NominalMass);
                     int value;

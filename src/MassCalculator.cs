@@ -806,21 +806,21 @@ namespace Brimerel.MassCalculator
 
                     var speciesList = positiveCharge ? InstanceData.XcaliburPositiveSpecies : InstanceData.XcaliburNegativeSpecies;
 
-                    Chunk standardCa = default;
+                    Chunk standardChunk = default;
                     foreach (var c in speciesList)
                     {
                         if (ChunkComparer.DishonorOrder.Equals(item, c))
                         {
-                            standardCa = c.Clone();
+                            standardChunk = c.Clone();
                         }
                     }
 
-                    if (standardCa == null)
+                    if (standardChunk == null)
                     {
                         return ResultCode.InvalidSpecies;
                     }
 
-                    list.Add(standardCa);
+                    list.Add(standardChunk);
                 }
             }
 
