@@ -447,7 +447,7 @@ namespace Brimerel.MassCalculator
                     {
                         foreach (IChunk chunk in AdductLosses)
                         {
-                            if (!((Chunk)chunk).Empty)
+                            if (!chunk.Empty)
                             {
                                 return true;
                             }
@@ -517,7 +517,7 @@ namespace Brimerel.MassCalculator
                     target.AdductLosses.Clear();
                     foreach (Chunk chunk in AdductLosses)
                     {
-                        target.AdductLosses.Add((IChunk)chunk.Clone());
+                        target.AdductLosses.Add(chunk.Clone());
                     }
                     // Raised by hand, since changing the list contents goes through no property
                     // setter.

@@ -236,9 +236,7 @@ namespace Brimerel.MassCalculator
             // ContentChanged notification, so controls are not refreshed with half-updated state.
             using (Result.GetDelayedUpdate())
             {
-                var code = default(ResultCode);
-
-                code = PreAnalysis(formula, charge, polarity, formulaDomain);
+                var code = PreAnalysis(formula, charge, polarity, formulaDomain);
                 // Species parsing reads the polarity that PreAnalysis has just stored. A missing
                 // polarity counts as positive.
                 code |= ParseSpecies(Result.Polarity == null || (Result.Polarity == Polarity.Positive), species, speciesDomain);
@@ -589,9 +587,8 @@ namespace Brimerel.MassCalculator
             if ((Result.SpeciesDomain ?? SpeciesDomain.Xcalibur) == SpeciesDomain.Xcalibur)
             {
                 var numberOfExistingAdductLosses = 0;
-                foreach (var tmpC in Result.AdductLosses)
+                foreach (var c in Result.AdductLosses)
                 {
-                    var c = (Chunk)tmpC;
                     if (!c.Empty)
                     {
                         numberOfExistingAdductLosses++;
@@ -970,11 +967,9 @@ namespace Brimerel.MassCalculator
             // cancelling a dialog does not overwrite Result.
             if (!control.Disposing && !control.IsDisposed && !control.Canceled && !Disposed)
             {
-                if (control.UserValues is var analysisResult)
-                {
-                    // Missing values fall back to charge 1, positive polarity and Xcalibur style.
-                    Analyze(analysisResult.Formula, analysisResult.GetSpecies(CultureInfo.InvariantCulture), analysisResult.Charge ?? 1, analysisResult.Polarity ?? Polarity.Positive, analysisResult.FormulaDomain, analysisResult.SpeciesDomain ?? SpeciesDomain.Xcalibur);
-                }
+                var analysisResult = control.UserValues;
+                // Missing values fall back to charge 1, positive polarity and Xcalibur style.
+                Analyze(analysisResult.Formula, analysisResult.GetSpecies(CultureInfo.InvariantCulture), analysisResult.Charge ?? 1, analysisResult.Polarity ?? Polarity.Positive, analysisResult.FormulaDomain, analysisResult.SpeciesDomain ?? SpeciesDomain.Xcalibur);
             }
         }
 
